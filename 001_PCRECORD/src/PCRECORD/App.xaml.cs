@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace PCRECORD
+{
+    public partial class App : Application
+    {
+    }
+}
