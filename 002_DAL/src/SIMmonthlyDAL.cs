@@ -78,9 +78,8 @@ namespace DAL
         /// </summary>
         public int AddSIMmonthlyRecord(SIMmonthly simmonthly, int IsGetId)
         {
-            // Insert writes last_update, while the update writes last_updated; the two column
-            // names differ.
-            string fields = "sim_id,outgoing_calls,incoming_calls,missed_calls,total_seconds,last_update,stat_month,IsSelected,sim_number,total_calls";
+            // The inserted columns are listed here, last_updated as the update writes it.
+            string fields = "sim_id,outgoing_calls,incoming_calls,missed_calls,total_seconds,last_updated,stat_month,IsSelected,sim_number,total_calls";
             return Add(simmonthly, fields, IsGetId);
         }
     }
