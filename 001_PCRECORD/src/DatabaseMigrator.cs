@@ -359,7 +359,8 @@ public class DatabaseMigrator
                     }
                     else if (m.DefaultValue != null)
                     {
-                        return FormatSqlValue(m.DefaultValue);
+                        // dflt_value is already an SQL expression ('none', 0), so it is used as written.
+                        return m.DefaultValue.ToString();
                     }
                     return "NULL";
                 }));
@@ -383,21 +384,6 @@ public class DatabaseMigrator
             }
 
             ExecuteNonQuery(targetConn, sql);
-        }
-
-        private string FormatSqlValue(object value)
-        {
-            // 处理默认值格式化
-            if (value == null) return "NULL";
-
-            // Single quotes are doubled, so O'Brien becomes 'O''Brien'. Booleans become 1 or 0.
-            return value switch
-            {
-                string s => $"'{s.Replace("'", "''")}'",
-                DateTime dt => $"'{dt:yyyy-MM-dd HH:mm:ss}'",
-                bool b => b ? "1" : "0",
-                _ => value.ToString()
-            };
         }
 
         private void DropTemporaryTable(SQLiteConnection targetConn, TableMapping tableMap)
