@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Data;
 using System.Data.SQLite;
 using System.IO;
@@ -47,6 +48,27 @@ namespace DbUtility
             using (var cmd = CreateCommand(connection, sql, commandType, parameters))
             {
                 return cmd.ExecuteNonQuery();
+            }
+        }
+
+        /// <summary>
+        /// Runs one statement once per parameter set in a single transaction: all rows or none.
+        /// </summary>
+        public static int ExecuteNonQueryInTransaction(string sql, int commandType, IEnumerable<SQLiteParameter[]> parameterSets)
+        {
+            using (var connection = OpenConnection())
+            using (var transaction = connection.BeginTransaction())
+            {
+                int rows = 0;
+                foreach (var parameters in parameterSets)
+                {
+                    using (var cmd = CreateCommand(connection, sql, commandType, parameters))
+                    {
+                        rows += cmd.ExecuteNonQuery();
+                    }
+                }
+                transaction.Commit();
+                return rows;
             }
         }
 
