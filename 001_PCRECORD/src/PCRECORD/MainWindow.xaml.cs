@@ -95,6 +95,7 @@ namespace PCRECORD
             windowWorkOrderAddViewModel = new PCRECORD.ViewModels.WindowWorkOrderAddViewModel(this, mainWindowViewModel.storeList);
             windowAuImportViewModel = new PCRECORD.ViewModels.WindowAuImportViewModel(this, mainWindowViewModel);
             editContactViewModel = new PCRECORD.ViewModels.EditContactViewModel(this, mainWindowViewModel);
+            windowThemeViewModel = new PCRECORD.ViewModels.WindowThemeViewModel(this);
             SystemThemeSkin.InitSystemSkinColor(this);
             Loaded += MainWindow_Loaded;
             Closing += MainWindow_Closing;

@@ -1,5 +1,4 @@
 using HandyControl.Controls;
-using HandyControl.Tools.Extension;
 using Models.DModels;
 using PCRECORD.ViewModels;
 using System;

@@ -10,7 +10,6 @@ using System.Windows;
 using System.Windows.Media;
 
 using PCRECORD.Common;
-using Models.SystemTool;
 
 namespace PCRECORD.ViewModels
 {
@@ -138,7 +137,7 @@ namespace PCRECORD.ViewModels
         {
             // Uses the main window's state, not this window's. The top-right corner is rounded
             // only while mainWindow is Normal and is square otherwise.
-            get { return mainWindow.WindowState == WindowState.Normal ? new CornerRadius(0, mainWindow.systemParameters.FrameworkElementCornerRadius, 0, 0) : new CornerRadius(0); }
+            get { return mainWindow.WindowState == System.Windows.WindowState.Normal ? new CornerRadius(0, mainWindow.systemParameters.FrameworkElementCornerRadius, 0, 0) : new CornerRadius(0); }
             set
             {
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(SystemFrameworkElementCornerRadiusCloseButton)));

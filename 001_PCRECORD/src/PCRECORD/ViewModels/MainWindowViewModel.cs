@@ -3589,14 +3589,14 @@ namespace PCRECORD.ViewModels
                     // The flag is cleared only after the file import finishes, because the command
                     // awaits it.
                     SubWindowIsActived = true;
-                    await CommonMothod.ImportFromFileAsync(auCallList, enableDecryption: true);
+                    await CommonMothod.ImportFromFileAsync(auCallList);
                     SubWindowIsActived = false;
                 });
             WindowMessageInCsvCommand = new RelayCommand<string>(
                 async (string string_temp) =>
                 {
                     SubWindowIsActived = true;
-                    await CommonMothod.ImportFromFileAsync(auMessageList, enableDecryption: true);
+                    await CommonMothod.ImportFromFileAsync(auMessageList);
                     SubWindowIsActived = false;
                 });
 

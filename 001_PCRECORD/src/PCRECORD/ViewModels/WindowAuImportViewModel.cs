@@ -11,7 +11,6 @@ using System.Windows;
 using System.Windows.Media;
 
 using PCRECORD.Common;
-using Models.SystemTool;
 
 namespace PCRECORD.ViewModels
 {
@@ -130,7 +129,7 @@ namespace PCRECORD.ViewModels
         {
             // CornerRadius order is top-left, top-right, bottom-right, bottom-left, so only the
             // bottom-right corner is rounded. This happens only while mainWindow is Normal.
-            get { return mainWindow.WindowState == WindowState.Normal ? new CornerRadius(0, 0, mainWindow.systemParameters.FrameworkElementCornerRadius, 0) : new CornerRadius(0); }
+            get { return mainWindow.WindowState == System.Windows.WindowState.Normal ? new CornerRadius(0, 0, mainWindow.systemParameters.FrameworkElementCornerRadius, 0) : new CornerRadius(0); }
             set
             {
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(SystemFrameworkElementCornerRadiusBottom)));
@@ -152,7 +151,7 @@ namespace PCRECORD.ViewModels
         /// </summary>
         public CornerRadius SystemFrameworkElementCornerRadiusCloseButton
         {
-            get { return mainWindow.WindowState == WindowState.Normal ? new CornerRadius(0, mainWindow.systemParameters.FrameworkElementCornerRadius, 0, 0) : new CornerRadius(0); }
+            get { return mainWindow.WindowState == System.Windows.WindowState.Normal ? new CornerRadius(0, mainWindow.systemParameters.FrameworkElementCornerRadius, 0, 0) : new CornerRadius(0); }
             set
             {
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(SystemFrameworkElementCornerRadiusCloseButton)));

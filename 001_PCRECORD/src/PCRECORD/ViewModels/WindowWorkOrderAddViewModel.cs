@@ -10,7 +10,6 @@ using System.Windows;
 using System.Windows.Media;
 
 using PCRECORD.Common;
-using Models.SystemTool;
 using System.Collections.ObjectModel;
 using System.Collections.Generic;
 

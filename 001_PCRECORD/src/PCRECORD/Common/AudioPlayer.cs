@@ -1,0 +1,88 @@
+using NAudio.Wave;
+using System;
+using System.IO;
+using System.Windows.Threading;
+
+namespace PCRECORD.Common
+{
+    /// <summary>
+    /// 录音回放：在默认输出设备上播放录音文件，播放中定时报告位置，播完发PlaybackStopped。
+    /// 在UI线程创建和调用，事件也在UI线程发出。
+    /// </summary>
+    public class AudioPlayer
+    {
+        private WaveOut _output;
+        private AudioFileReader _reader;
+        private string _path;
+        private readonly DispatcherTimer _timer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(200) };
+
+        public event EventHandler<TimeSpan> PositionChanged;
+        public event EventHandler PlaybackStopped;
+
+        public AudioPlayer()
+        {
+            _timer.Tick += (s, e) => PositionChanged?.Invoke(this, CurrentPosition);
+        }
+
+        public TimeSpan TotalTime => _reader?.TotalTime ?? TimeSpan.Zero;
+
+        public TimeSpan CurrentPosition
+        {
+            get => _reader?.CurrentTime ?? TimeSpan.Zero;
+            set
+            {
+                if (_reader == null) return;
+                _reader.CurrentTime = value;
+                PositionChanged?.Invoke(this, value);
+            }
+        }
+
+        /// <summary>
+        /// 同一文件暂停后从原位置继续，换文件则从头播放；文件不存在返回false。
+        /// </summary>
+        public bool Play(string path)
+        {
+            if (!File.Exists(path)) return false;
+            if (path != _path || _output == null)
+            {
+                Close();
+                _reader = new AudioFileReader(path);
+                _output = new WaveOut();
+                _output.PlaybackStopped += OnPlaybackStopped;
+                _output.Init(_reader);
+                _path = path;
+            }
+            _output.Play();
+            _timer.Start();
+            return true;
+        }
+
+        public void Pause()
+        {
+            _output?.Pause();
+            _timer.Stop();
+        }
+
+        private void OnPlaybackStopped(object sender, StoppedEventArgs e)
+        {
+            if (sender != _output) return; // 已换掉的旧播放器
+            _timer.Stop();
+            if (e.Exception != null) Logger.Error("录音播放出错：" + e.Exception.Message);
+            PlaybackStopped?.Invoke(this, EventArgs.Empty);
+        }
+
+        private void Close()
+        {
+            _timer.Stop();
+            if (_output != null)
+            {
+                _output.PlaybackStopped -= OnPlaybackStopped;
+                _output.Dispose();
+                _output = null;
+            }
+            _reader?.Dispose();
+            _reader = null;
+            _path = null;
+        }
+    }
+}
