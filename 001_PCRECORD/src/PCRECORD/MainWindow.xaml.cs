@@ -127,6 +127,14 @@ namespace PCRECORD
             enumerator = new MMDeviceEnumerator();
             // 加载并显示内置麦克风设备
             LoadBuiltInAudioDevice();
+            // 启动时与话机握手
+            mainWindowViewModel.LoadedCommand.Execute(null);
+        }
+
+        // 发送短信：命令参数是元组，XAML无法构造
+        private void MessageSend_Click(object sender, RoutedEventArgs e)
+        {
+            mainWindowViewModel.MessageSendCommand.Execute((mainWindowViewModel.MessageContent, mainWindowViewModel.MessagePhoneNumber));
         }
 
         private void VolumeSlider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)

@@ -4601,9 +4601,11 @@ namespace PCRECORD.ViewModels
                 });
             #endregion
             #endregion
-            // Position changes refresh both the raw position and the "mm:ss / mm:ss" text.
+            // Position changes refresh the length of the file (first, so a slider's maximum is
+            // set before its value), the raw position and the "mm:ss / mm:ss" text.
             _audioPlayer.PositionChanged += (sender, position) =>
             {
+                OnPropertyChanged(nameof(TotalDuration));
                 OnPropertyChanged(nameof(CurrentPosition));
                 OnPropertyChanged(nameof(FormattedPosition));
             };
