@@ -6,14 +6,15 @@ using System.IO;
 namespace DbUtility
 {
     /// <summary>
-    /// Runs SQL on test1.db in the working directory, as DatabaseManager opens it. Every connection
-    /// first makes sure the tables of Schema.sql exist.
+    /// Runs SQL on test1.db in the working directory, as DatabaseManager opens it. The first
+    /// connection to a database makes sure the tables of Schema.sql exist.
     /// </summary>
     public static class SqlHelper
     {
         public static string ConnectionString = "Data Source=test1.db;";
 
         private static readonly string Schema = ReadSchema();
+        private static readonly HashSet<string> Prepared = new HashSet<string>();
 
         private static string ReadSchema()
         {
@@ -28,9 +29,16 @@ namespace DbUtility
         {
             var connection = new SQLiteConnection(ConnectionString);
             connection.Open();
-            using (var cmd = new SQLiteCommand(Schema, connection))
+            lock (Prepared)
             {
-                cmd.ExecuteNonQuery();
+                if (!Prepared.Contains(ConnectionString))
+                {
+                    using (var cmd = new SQLiteCommand(Schema, connection))
+                    {
+                        cmd.ExecuteNonQuery();
+                    }
+                    Prepared.Add(ConnectionString);
+                }
             }
             return connection;
         }
