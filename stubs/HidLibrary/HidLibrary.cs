@@ -1,7 +1,10 @@
 // Stand-in for the HidLibrary package (Windows-only, not served here) and for the USB phone it
 // talks to (VID 0x0D8C, PID 0x0016), which these machines lack. Only the members HidDeviceManager
-// calls. The stand-in phone takes one byte per GPIO report as two nibbles, acknowledges each, and
-// answers each "xx=value" line with "xx:value", one byte per report.
+// calls. The stand-in phone takes one byte per GPIO report as two nibbles and acknowledges each.
+// On opening it sends one greeting report. It answers each "xx=value" line as the phone does,
+// one byte per report: the handshake, its two SIM cards, the default slot, a dial that rings and
+// connects, a hang-up, an SMS and its own identity; any other line comes back as "xx:value". It
+// never rings or reports a SIM change by itself.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -32,10 +35,26 @@ namespace HidLibrary
 
     public class HidDevice : IDisposable
     {
+        // The stand-in phone's own identity.
+        private const string Iccid1 = "89860000000000000011";
+        private const string Iccid2 = "89860000000000000022";
+        private const string Manufacturer = "StandIn";
+        private const string FirmwareVersion = "STANDIN-FW-1.0";
+        private const string HardwareVersion = "STANDIN-HW-1.0";
+        private const string Imei = "860000000000001";
+        private const string NetworkStatus = "Registered";
+        private const int RingMilliseconds = 1500;
+        private const int SmsMilliseconds = 1000;
+
         private static readonly byte[] Acknowledgement = { 0x40, 0x00, 0x00, 0xFF };
+        private static readonly byte[] Greeting = { 0x01, 0x00, 0x00, 0x00 };
+        private readonly object _lock = new object();
         private BlockingCollection<HidReport> _reports = new BlockingCollection<HidReport>();
         private CancellationTokenSource _closing = new CancellationTokenSource();
         private readonly List<byte> _line = new List<byte>();
+        private string _defaultSlot = "0";
+        private string _dialCommand;
+        private CancellationTokenSource _ringing;
 
         public bool IsOpen { get; private set; }
 
@@ -45,6 +64,8 @@ namespace HidLibrary
             _reports = new BlockingCollection<HidReport>();
             _closing = new CancellationTokenSource();
             _line.Clear();
+            _dialCommand = null;
+            _reports.Add(new HidReport((byte[])Greeting.Clone()));
             IsOpen = true;
         }
 
@@ -55,13 +76,14 @@ namespace HidLibrary
         }
 
         /// <summary>
-        /// Hands the next report to the callback on another thread; one report per call.
+        /// Hands the next report to the callback on a thread of its own, as a device read does not
+        /// wait for the thread pool; one report per call.
         /// </summary>
         public void ReadReport(Action<HidReport> callback)
         {
             var reports = _reports;
             var token = _closing.Token;
-            Task.Run(() =>
+            Task.Factory.StartNew(() =>
             {
                 try
                 {
@@ -70,7 +92,7 @@ namespace HidLibrary
                 catch (OperationCanceledException)
                 {
                 }
-            });
+            }, TaskCreationOptions.LongRunning);
         }
 
         public bool Write(byte[] data)
@@ -80,26 +102,102 @@ namespace HidLibrary
             if ((data[3] & 0xF0) != 0xF0) return false;
 
             byte value = (byte)((data[2] << 4) | (data[3] & 0x0F));
-            _reports.Add(new HidReport((byte[])Acknowledgement.Clone()));
-            if (value == 0xFF)
+            lock (_lock)
             {
-                _line.Clear();
-                return true;
-            }
-            _line.Add(value);
-            int count = _line.Count;
-            if (count >= 2 && _line[count - 2] == 0x0D && _line[count - 1] == 0x0A)
-            {
-                string line = Encoding.ASCII.GetString(_line.ToArray(), 0, count - 2);
-                _line.Clear();
-                int equals = line.IndexOf('=');
-                if (equals > 0)
+                _reports.Add(new HidReport((byte[])Acknowledgement.Clone()));
+                if (value == 0xFF)
                 {
-                    foreach (byte b in Encoding.ASCII.GetBytes(line.Substring(0, equals) + ":" + line.Substring(equals + 1) + "\r\n"))
-                        _reports.Add(new HidReport(new byte[] { 0x00, 0x00, 0x00, b }));
+                    _line.Clear();
+                    return true;
+                }
+                _line.Add(value);
+                int count = _line.Count;
+                if (count >= 2 && _line[count - 2] == 0x0D && _line[count - 1] == 0x0A)
+                {
+                    string line = Encoding.ASCII.GetString(_line.ToArray(), 0, count - 2);
+                    _line.Clear();
+                    int equals = line.IndexOf('=');
+                    if (equals > 0)
+                        Answer(line.Substring(0, equals), line.Substring(equals + 1));
                 }
             }
             return true;
+        }
+
+        /// <summary>
+        /// Queues the phone's reply to one command line; called under the lock.
+        /// </summary>
+        private void Answer(string command, string value)
+        {
+            switch (command)
+            {
+                case "bk" when value == "?":
+                    Send("bk:" + Iccid1 + "," + Iccid2);
+                    break;
+                case "bd":
+                    if (value != "?") _defaultSlot = value;
+                    Send("bd:" + _defaultSlot);
+                    break;
+                case "ak":
+                case "cw":
+                    _ringing?.Cancel();
+                    _ringing = new CancellationTokenSource();
+                    _dialCommand = command;
+                    Send("bj:0," + value);
+                    Send(command + ":1");
+                    Send(command + ":2");
+                    Later(RingMilliseconds, command + ":3", _ringing.Token);
+                    break;
+                case "al" when value == "1":
+                    _ringing?.Cancel();
+                    Send(_dialCommand != null ? "au:1" : "al:1");
+                    _dialCommand = null;
+                    break;
+                case "an":
+                    Later(SmsMilliseconds, "an:1", CancellationToken.None);
+                    break;
+                case "ab" when value == "1":
+                    Send("ab:" + Manufacturer);
+                    break;
+                case "ac" when value == "1":
+                    Send("ac:" + FirmwareVersion);
+                    break;
+                case "ai" when value == "1":
+                    Send("ai:" + HardwareVersion);
+                    break;
+                case "ad" when value == "1":
+                    Send("ad:" + Imei);
+                    break;
+                case "ag" when value == "1":
+                    Send("ag:" + NetworkStatus);
+                    break;
+                default:
+                    Send(command + ":" + value);
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Queues a reply after the write that asked for it has returned, unless the device is
+        /// closed or the token is cancelled first.
+        /// </summary>
+        private void Later(int milliseconds, string reply, CancellationToken cancel)
+        {
+            var closing = _closing.Token;
+            Task.Delay(milliseconds, closing).ContinueWith(delay =>
+            {
+                lock (_lock)
+                {
+                    if (!delay.IsCanceled && !cancel.IsCancellationRequested && !closing.IsCancellationRequested)
+                        Send(reply);
+                }
+            });
+        }
+
+        private void Send(string reply)
+        {
+            foreach (byte b in Encoding.ASCII.GetBytes(reply + "\r\n"))
+                _reports.Add(new HidReport(new byte[] { 0x00, 0x00, 0x00, b }));
         }
 
         public void Dispose()

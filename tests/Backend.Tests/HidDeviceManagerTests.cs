@@ -17,13 +17,10 @@ public class HidDeviceManagerTests
         try
         {
             Assert.True(manager.OpenDevice());
-            // The first report after opening is taken as the device's greeting and dropped.
+            // The phone's greeting, the first report after opening, is dropped; the reply is whole.
             Assert.True(manager.SendCommand("init"));
-            Assert.True(lines.TryTake(out _, 5000));
-
-            Assert.True(manager.SendCommand("Call_Number", "10086"));
             Assert.True(lines.TryTake(out string line, 5000));
-            Assert.Equal("ak:10086", line);
+            Assert.Equal("aa:1", line);
             Assert.Equal(0, manager._confirmCommandTimeoutCount);
         }
         finally

@@ -992,7 +992,7 @@ namespace PCRECORD.ViewModels
                                 });
                             }
                             //根据常态录音状态对当前录音进行保存后停止录音
-                            if (_audioRecorder._isRecording)
+                            if (_audioRecorder?._isRecording == true)
                             {
                                 // The path, name and duration are read while the recorder is still
                                 // running. StopRecording comes after the row is inserted.
@@ -1075,7 +1075,7 @@ namespace PCRECORD.ViewModels
                             CallingStatus = "正在通话中...";
                             CallingStatusImage = "/Resources/images/Call/Calling.png";
                             //开始录音
-                            if (!_audioRecorder._isRecording)
+                            if (_audioRecorder?._isRecording == false)
                             {
                                 if (_audioRecorder.StartRecording(current_phoneNumber))
                                 {
