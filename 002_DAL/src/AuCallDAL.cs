@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SQLite;
-using System.Linq;
 using Models.DModels;
 using DbUtility;
 
@@ -23,13 +22,13 @@ namespace DAL
         }
 
         /// <summary>
-        /// Imported rows carry only a name and a number.
+        /// Imported rows carry only a name and a number; each model gets its new id.
         /// </summary>
         public int BatchAddAuCalls(List<Auto_Call> calls)
         {
             string sql = "INSERT INTO Auto_Call (Au_Number, Au_PhoneName) VALUES (@number, @name)";
-            return SqlHelper.ExecuteNonQueryInTransaction(sql, (int)CommandType.Text, calls.Select(c => new[] {
-                new SQLiteParameter("@number", c.Au_Number), new SQLiteParameter("@name", c.Au_PhoneName) }));
+            return BatchAdd(calls, sql, c => new[] {
+                new SQLiteParameter("@number", c.Au_Number), new SQLiteParameter("@name", c.Au_PhoneName) });
         }
 
         public int UpdateAuCallNotes(Auto_Call call, string notes)

@@ -1,9 +1,6 @@
 using System.Collections.Generic;
-using System.Data;
 using System.Data.SQLite;
-using System.Linq;
 using Models.DModels;
-using DbUtility;
 
 namespace DAL
 {
@@ -23,13 +20,13 @@ namespace DAL
         }
 
         /// <summary>
-        /// Imported rows carry only a name and a number.
+        /// Imported rows carry only a name and a number; each model gets its new id.
         /// </summary>
         public int BatchAddAuMessages(List<Auto_Messages> messages)
         {
             string sql = "INSERT INTO Auto_Message (Au_Number, Au_PhoneName) VALUES (@number, @name)";
-            return SqlHelper.ExecuteNonQueryInTransaction(sql, (int)CommandType.Text, messages.Select(m => new[] {
-                new SQLiteParameter("@number", m.Au_Number), new SQLiteParameter("@name", m.Au_PhoneName) }));
+            return BatchAdd(messages, sql, m => new[] {
+                new SQLiteParameter("@number", m.Au_Number), new SQLiteParameter("@name", m.Au_PhoneName) });
         }
     }
 }

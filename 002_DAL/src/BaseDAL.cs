@@ -57,7 +57,7 @@ namespace DAL
 
         /// <summary>
         /// Inserts the listed columns from the model's properties. isGetId 1 returns the new row's
-        /// id, anything else the rows affected.
+        /// id and sets it on the model's [PrimaryKey] property, anything else the rows affected.
         /// </summary>
         public int Add(T model, string fieldsCsv, int isGetId)
         {
@@ -66,8 +66,24 @@ namespace DAL
                 new SQLiteParameter("@p" + i, FindProperty(c)?.GetValue(model) ?? DBNull.Value)).ToArray();
             string sql = $"INSERT INTO {TableName} ({string.Join(",", columns)}) VALUES ({string.Join(",", parameters.Select(p => p.ParameterName))})";
             if (isGetId == 1)
-                return Convert.ToInt32(SqlHelper.ExecuteScalar(sql + $" RETURNING {PrimaryKey}", (int)CommandType.Text, parameters));
+            {
+                int id = Convert.ToInt32(SqlHelper.ExecuteScalar(sql + $" RETURNING {PrimaryKey}", (int)CommandType.Text, parameters));
+                FindProperty(PrimaryKey).SetValue(model, id);
+                return id;
+            }
             return SqlHelper.ExecuteNonQuery(sql, (int)CommandType.Text, parameters);
+        }
+
+        /// <summary>
+        /// Runs the INSERT once per model in one transaction, all or none, and sets each new row's
+        /// id on its model; returns the rows inserted.
+        /// </summary>
+        protected int BatchAdd(List<T> models, string sql, Func<T, SQLiteParameter[]> parameters)
+        {
+            var ids = SqlHelper.ExecuteScalarInTransaction(sql + $" RETURNING {PrimaryKey}", (int)CommandType.Text, models.Select(parameters));
+            for (int i = 0; i < ids.Count; i++)
+                FindProperty(PrimaryKey).SetValue(models[i], Convert.ToInt32(ids[i]));
+            return ids.Count;
         }
     }
 }

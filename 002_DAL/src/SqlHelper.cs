@@ -60,23 +60,24 @@ namespace DbUtility
         }
 
         /// <summary>
-        /// Runs one statement once per parameter set in a single transaction: all rows or none.
+        /// Runs one statement once per parameter set in a single transaction, all rows or none;
+        /// returns each run's first value, in order.
         /// </summary>
-        public static int ExecuteNonQueryInTransaction(string sql, int commandType, IEnumerable<SQLiteParameter[]> parameterSets)
+        public static List<object> ExecuteScalarInTransaction(string sql, int commandType, IEnumerable<SQLiteParameter[]> parameterSets)
         {
             using (var connection = OpenConnection())
             using (var transaction = connection.BeginTransaction())
             {
-                int rows = 0;
+                var values = new List<object>();
                 foreach (var parameters in parameterSets)
                 {
                     using (var cmd = CreateCommand(connection, sql, commandType, parameters))
                     {
-                        rows += cmd.ExecuteNonQuery();
+                        values.Add(cmd.ExecuteScalar());
                     }
                 }
                 transaction.Commit();
-                return rows;
+                return values;
             }
         }
 

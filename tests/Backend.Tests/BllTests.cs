@@ -14,7 +14,8 @@ public class BllTests
     {
         using var db = new TempDatabase();
         var bll = new PhoneBookBLL();
-        int id = bll.AddPhoneBookGetId(new Phone_books { PhoneName = "张三", Mobile_number = "13800000001", Company_Name = "ACME" });
+        var zhang = new Phone_books { PhoneName = "张三", Mobile_number = "13800000001", Company_Name = "ACME" };
+        int id = bll.AddPhoneBookGetId(zhang);
         bll.AddPhoneBookGetId(new Phone_books { PhoneName = "李四", Mobile_number = "13900000002" });
         Assert.True(id > 0);
 
@@ -23,16 +24,17 @@ public class BllTests
         Assert.Equal(("张三", id), (byNumber.PhoneName, byNumber.PeopleID));
         Assert.Equal(2, bll.GetStoreInfos("").Count);
 
-        byNumber.PhoneName = "张三丰";
-        byNumber.Notes = "VIP";
-        Assert.True(bll.UpdatePhoneBook(byNumber));
+        // The added item itself is edited and deleted, as an imported contact in the list is.
+        zhang.PhoneName = "张三丰";
+        zhang.Notes = "VIP";
+        Assert.True(bll.UpdatePhoneBook(zhang));
         var updated = Assert.Single(bll.GetStoreInfos("VIP"));
         Assert.Equal(("张三丰", "ACME"), (updated.PhoneName, updated.Company_Name));
 
-        Assert.Equal("Y", bll.LogicDeletePhoneId(new List<int> { id }));
+        Assert.Equal("Y", bll.LogicDeletePhoneId(new List<int> { zhang.PeopleID }));
         Assert.Equal("李四", Assert.Single(bll.GetStoreInfos("")).PhoneName);
         Assert.NotEqual("Y", bll.LogicDeletePhoneId(new List<int> { id }));
-        Assert.False(bll.UpdatePhoneBook(byNumber));
+        Assert.False(bll.UpdatePhoneBook(zhang));
     }
 
     [Fact]
@@ -91,31 +93,35 @@ public class BllTests
     {
         using var db = new TempDatabase();
         var bll = new AuCallBLL();
-        Assert.Equal(2, bll.BatchInsertCall(new List<Auto_Call> {
-            new() { Au_PhoneName = "张三", Au_Number = "13800000001" }, new() { Au_PhoneName = "李四", Au_Number = "13900000002" } }));
-        int added = bll.AddCallRecordGetId(new Auto_Call { Au_PhoneName = "王五", Au_Number = "13700000003", Au_Status = "0" });
+        var imported = new List<Auto_Call> {
+            new() { Au_PhoneName = "张三", Au_Number = "13800000001" }, new() { Au_PhoneName = "李四", Au_Number = "13900000002" } };
+        Assert.Equal(2, bll.BatchInsertCall(imported));
+        var added = new Auto_Call { Au_PhoneName = "王五", Au_Number = "13700000003", Au_Status = "0" };
+        int addedId = bll.AddCallRecordGetId(added);
 
         var list = bll.GetCallHistoryInfos("");
         Assert.Equal(new[] { "张三", "李四", "王五" }, list.Select(c => c.Au_PhoneName));
-        Assert.Equal(added, list[2].Au_Callid);
+        Assert.Equal(addedId, list[2].Au_Callid);
 
-        // As AutoDialer does after a call: notes appended, status set, then stored.
-        list[0].Au_Notes += "回访";
-        list[0].Au_Status = "1";
-        Assert.Equal(1, bll.UpdateAuCallNotes(list[0], list[0].Au_Notes));
+        // The imported items themselves, as the list holds them. As AutoDialer does after a call:
+        // notes appended, status set, then stored.
+        imported[0].Au_Notes += "回访";
+        imported[0].Au_Status = "1";
+        Assert.Equal(1, bll.UpdateAuCallNotes(imported[0], imported[0].Au_Notes));
         // As EditContactViewModel does: number, name and notes edited.
-        list[1].Au_Number = "13900000009";
-        list[1].Au_PhoneName = "李四四";
-        list[1].Au_Notes = "改号";
-        Assert.Equal(1, bll.UpdateAuCallInfo(list[1]));
+        imported[1].Au_Number = "13900000009";
+        imported[1].Au_PhoneName = "李四四";
+        imported[1].Au_Notes = "改号";
+        Assert.Equal(1, bll.UpdateAuCallInfo(imported[1]));
 
         var stored = bll.GetCallHistoryInfos("");
         Assert.Equal(("回访", "1"), (stored[0].Au_Notes, stored[0].Au_Status));
         Assert.Equal(("13900000009", "李四四", "改号"), (stored[1].Au_Number, stored[1].Au_PhoneName, stored[1].Au_Notes));
         Assert.Equal(stored[1].Au_Callid, Assert.Single(bll.GetCallHistoryInfos("改号")).Au_Callid);
 
-        Assert.Equal("Y", bll.LogicDeleteCallId(new List<int> { stored[0].Au_Callid, stored[1].Au_Callid }));
-        Assert.Equal(added, Assert.Single(bll.GetCallHistoryInfos("")).Au_Callid);
+        Assert.Equal("Y", bll.LogicDeleteCallId(new List<int> { imported[0].Au_Callid, imported[1].Au_Callid }));
+        Assert.Equal("Y", bll.LogicDeleteCallId(new List<int> { added.Au_Callid }));
+        Assert.Empty(bll.GetCallHistoryInfos(""));
     }
 
     [Fact]
@@ -123,16 +129,16 @@ public class BllTests
     {
         using var db = new TempDatabase();
         var bll = new AuMessageBLL();
-        Assert.Equal(2, bll.BatchInsertMessages(new List<Auto_Messages> {
-            new() { Au_PhoneName = "张三", Au_Number = "13800000001" }, new() { Au_PhoneName = "李四", Au_Number = "13900000002" } }));
-        var list = bll.GetMessagesInfos("");
-        Assert.Equal(new[] { "13800000001", "13900000002" }, list.Select(m => m.Au_Number));
+        var imported = new List<Auto_Messages> {
+            new() { Au_PhoneName = "张三", Au_Number = "13800000001" }, new() { Au_PhoneName = "李四", Au_Number = "13900000002" } };
+        Assert.Equal(2, bll.BatchInsertMessages(imported));
+        Assert.Equal(new[] { "13800000001", "13900000002" }, bll.GetMessagesInfos("").Select(m => m.Au_Number));
 
         // A row that fails part-way leaves none of the batch stored.
         Assert.ThrowsAny<Exception>(() => bll.BatchInsertMessages(new List<Auto_Messages> { new() { Au_Number = "13700000003" }, null }));
         Assert.Equal(2, bll.GetMessagesInfos("").Count);
 
-        Assert.Equal("Y", bll.LogicDeleteMessageId(new List<int> { list[0].Au_MessageId }));
+        Assert.Equal("Y", bll.LogicDeleteMessageId(new List<int> { imported[0].Au_MessageId }));
         Assert.Equal("李四", Assert.Single(bll.GetMessagesInfos("")).Au_PhoneName);
     }
 

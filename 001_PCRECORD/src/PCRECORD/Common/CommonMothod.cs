@@ -437,9 +437,8 @@ namespace PCRECORD.Common
             // the stored record reads "00:01".
             Logger.Warning($"通话记录插入：对方姓名 {phonename} 对方号码 {number} 开始时间 {time_start} 通话时长 {time:mm\\:ss} 类别 {category}\r\n");
 
-            // The new row is written before the UI insert, and the returned id is not copied onto
-            // the display item. The extend item added below has CallID at its default value.
-            int newId = CallHistoryBLL.AddCallRecordGetId(newRecord);
+            // The new row is written before the UI insert, and its id goes onto the display item.
+            newRecord_report_extend.CallID = CallHistoryBLL.AddCallRecordGetId(newRecord);
 
             mainWindow.Dispatcher.Invoke(() =>
             {
