@@ -3230,6 +3230,7 @@ namespace PCRECORD.ViewModels
         public MainWindowViewModel(MainWindow mainWindow)
         {
             this.mainWindow = mainWindow;
+            mainWindow.mainWindowViewModel = this;
             storeList = new ObservableCollection<Phone_books>();
             callList = new ObservableCollection<Call_historys>();
             tapeList = new ObservableCollection<Recordings>();
