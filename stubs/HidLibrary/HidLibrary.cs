@@ -35,14 +35,15 @@ namespace HidLibrary
 
     public class HidDevice : IDisposable
     {
-        // The stand-in phone's own identity.
+        // The stand-in phone's own identity: its two SIM cards, and what it answers to "xx=1" for
+        // its manufacturer, firmware version, hardware version, IMEI and network status.
         private const string Iccid1 = "89860000000000000011";
         private const string Iccid2 = "89860000000000000022";
-        private const string Manufacturer = "StandIn";
-        private const string FirmwareVersion = "STANDIN-FW-1.0";
-        private const string HardwareVersion = "STANDIN-HW-1.0";
-        private const string Imei = "860000000000001";
-        private const string NetworkStatus = "Registered";
+        private static readonly Dictionary<string, string> Identity = new Dictionary<string, string>
+        {
+            { "ab", "StandIn" }, { "ac", "STANDIN-FW-1.0" }, { "ai", "STANDIN-HW-1.0" },
+            { "ad", "860000000000001" }, { "ag", "Registered" }
+        };
         private const int RingMilliseconds = 1500;
         private const int SmsMilliseconds = 1000;
 
@@ -156,23 +157,8 @@ namespace HidLibrary
                 case "an":
                     Later(SmsMilliseconds, "an:1", CancellationToken.None);
                     break;
-                case "ab" when value == "1":
-                    Send("ab:" + Manufacturer);
-                    break;
-                case "ac" when value == "1":
-                    Send("ac:" + FirmwareVersion);
-                    break;
-                case "ai" when value == "1":
-                    Send("ai:" + HardwareVersion);
-                    break;
-                case "ad" when value == "1":
-                    Send("ad:" + Imei);
-                    break;
-                case "ag" when value == "1":
-                    Send("ag:" + NetworkStatus);
-                    break;
                 default:
-                    Send(command + ":" + value);
+                    Send(command + ":" + (value == "1" && Identity.TryGetValue(command, out string own) ? own : value));
                     break;
             }
         }
