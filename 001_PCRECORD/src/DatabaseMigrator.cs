@@ -245,7 +245,8 @@ public class DatabaseMigrator
         /// <summary>
         /// The staging table copies the target's own CREATE statement, so it has the target's
         /// column types and constraints; rows that break them fail during import. For example,
-        /// CREATE TABLE Users ( becomes CREATE TEMPORARY TABLE "temp_Users" (. Temporary tables are
+        /// CREATE TABLE Users ( or CREATE TABLE [Users] ( becomes CREATE TEMPORARY TABLE
+        /// "temp_Users" (; SQLite keeps no IF NOT EXISTS in that text. Temporary tables are
         /// visible only on this connection.
         /// </summary>
         private void CreateTemporaryTable(SQLiteConnection targetConn, TableMapping tableMap)
@@ -258,7 +259,7 @@ public class DatabaseMigrator
             // 将表名替换为临时表名
             var modifiedSql = Regex.Replace(
                     createTableSql,
-                    $"CREATE TABLE\\s+[\"']?{Regex.Escape(tableMap.SourceTableName)}[\"']?",
+                    $"CREATE TABLE\\s+[\"'`\\[]?{Regex.Escape(tableMap.SourceTableName)}[\"'`\\]]?",
                     $"CREATE TEMPORARY TABLE {EscapeSqlName(tempTableName)}",
                     RegexOptions.IgnoreCase
                 );

@@ -121,7 +121,8 @@ public class HidDeviceManager : IDisposable
     /// Runs on the HID read callback. ReadReport delivers one report per call, and only the two
     /// branches below re-arm it; after an early return no further reports arrive until the device
     /// is reopened. Acknowledgements wake the waiting writer, and everything else is queued so one
-    /// thread parses it in order.
+    /// thread parses it in order. The field is read once when re-arming, so a device closed on
+    /// another thread meanwhile is simply not re-armed.
     /// </summary>
     private void OnReportReceived(HidReport report)
     {
@@ -135,7 +136,7 @@ public class HidDeviceManager : IDisposable
         {
             _isExpectedResponse = true;
             _responseEvent.Set();            
-            _hidDevice.ReadReport(OnReportReceived);
+            _hidDevice?.ReadReport(OnReportReceived);
         }
         else
         {
@@ -143,7 +144,7 @@ public class HidDeviceManager : IDisposable
             Array.Copy(dataCopy, copy, copy.Length);
             _rawDataQueue.Enqueue(copy);
             _dataReadyEvent.Set();
-            _hidDevice.ReadReport(OnReportReceived);
+            _hidDevice?.ReadReport(OnReportReceived);
         }
     }
     private bool IsCommandResponse(byte[] data)
@@ -244,13 +245,18 @@ public class HidDeviceManager : IDisposable
         // its first byte.
         _tempCommand = data;
         _templen = len;
+        // A reset clears _reSendCommand and resends the whole command, CR LF included, so this
+        // send stops there instead of adding the rest of its bytes.
+        bool canReset = _reSendCommand;
         for (int i = 0; i < len; i++)
         {
             SetGpioOutPlus(data[i]);
             Thread.Sleep(10);
+            if (canReset && !_reSendCommand) return true;
         }
         SetGpioOutPlus(0x0d);
         Thread.Sleep(5);
+        if (canReset && !_reSendCommand) return true;
         SetGpioOutPlus(0x0a);
         Thread.Sleep(5);
 
@@ -313,8 +319,8 @@ public class HidDeviceManager : IDisposable
                 Thread.Sleep(4000);
                 _dataBuffer.Clear();
                 Logger.Warning("再次发送命令：" + System.Text.Encoding.ASCII.GetString(_tempCommand));
-                // The resend runs inside the outer SendCmd loop, which afterwards continues with
-                // its remaining bytes.
+                // The resend runs inside the outer SendCmd loop, which then stops, as it sees
+                // _reSendCommand cleared.
                 SendCmd(_tempCommand, _templen);
                 return true;
             }
@@ -477,8 +483,13 @@ public class HidDeviceManager : IDisposable
     }
     public void Dispose()
     {
-        _hidDevice?.CloseDevice();
-        _hidDevice?.Dispose();
+        // CloseDevice also ends the processing task and clears the field, so the device is kept
+        // to be disposed after it.
+        var device = _hidDevice;
+        CloseDevice();
+        device?.Dispose();
+        _responseEvent.Dispose();
+        _dataReadyEvent.Dispose();
     }
 
     #endregion

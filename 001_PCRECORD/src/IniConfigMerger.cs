@@ -38,9 +38,9 @@ public class IniConfigMerger
     private Dictionary<string, Dictionary<string, string>> ParseIniFile(string filePath)
     {
         var config = new Dictionary<string, Dictionary<string, string>>(StringComparer.OrdinalIgnoreCase);
-        // Lines before the first section go into "Global", which is saved back as a "[Global]"
-        // section.
-        string currentSection = "Global";
+        // Lines before the first section go into the unnamed section "", which is saved back
+        // first and without a header.
+        string currentSection = "";
 
         // 初始化全局配置块
         config[currentSection] = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);

@@ -56,7 +56,7 @@ public class StartupTests
         string source = Path.Combine(db.Folder, "old.db"), target = Path.Combine(db.Folder, "new.db");
         Run(source, "CREATE TABLE Users (Id INTEGER PRIMARY KEY, Name TEXT); INSERT INTO Users VALUES (1, 'new'), (2, 'two');" +
                     "CREATE TABLE OnlyOld (Id INTEGER); CREATE TABLE DbVersion (Version INTEGER); INSERT INTO DbVersion VALUES (7);");
-        Run(target, "CREATE TABLE Users (Id INTEGER PRIMARY KEY, Name TEXT, Email TEXT DEFAULT 'none'); INSERT INTO Users (Id, Name) VALUES (1, 'old');" +
+        Run(target, "CREATE TABLE [Users] (Id INTEGER PRIMARY KEY, Name TEXT, Email TEXT DEFAULT 'none'); INSERT INTO Users (Id, Name) VALUES (1, 'old');" +
                     "CREATE TABLE DbVersion (Version INTEGER); INSERT INTO DbVersion VALUES (0);");
 
         new DatabaseMigrator().MigrateData(source, target, mode);
@@ -72,13 +72,14 @@ public class StartupTests
     {
         using var db = new TempDatabase();
         string user = Path.Combine(db.Folder, "config.ini"), update = Path.Combine(db.Folder, "confignew.ini"), backup = Path.Combine(db.Folder, "config.bak");
-        File.WriteAllText(user, "[SIM]\nDefaultSIM=1\n");
-        File.WriteAllText(update, "[sim]\nDefaultSIM=0\nNumberHiding=1\n[Audio]\npath=C:\\rec\n");
+        File.WriteAllText(user, "Version=1\n[SIM]\nDefaultSIM=1\n");
+        File.WriteAllText(update, "Version=2\nChannel=beta\n[sim]\nDefaultSIM=0\nNumberHiding=1\n[Audio]\npath=C:\\rec\n");
 
         new IniConfigMerger().MergeConfigs(user, update, backup);
 
-        Assert.Equal("[SIM]\nDefaultSIM=1\n", File.ReadAllText(backup));
+        Assert.Equal("Version=1\n[SIM]\nDefaultSIM=1\n", File.ReadAllText(backup));
         var lines = File.ReadAllLines(user).Where(l => l.Length > 0).ToArray();
-        Assert.Equal(new[] { "[Global]", "[SIM]", "DefaultSIM=1", "NumberHiding=1", "[Audio]", "path=C:\\rec" }, lines);
+        // Keys before the first section stay before it, with no section header of their own.
+        Assert.Equal(new[] { "Version=1", "Channel=beta", "[SIM]", "DefaultSIM=1", "NumberHiding=1", "[Audio]", "path=C:\\rec" }, lines);
     }
 }
