@@ -49,6 +49,8 @@ namespace PCRECORD.Common
             // A second call while a run is active returns at once without starting another loop.
             if (IsRunning)
                 return;
+            // Each run subscribes again, so each run's Dispose must remove it again.
+            _disposed = false;
             
             // A fresh unsignalled event per run, so a hangup from an earlier run cannot release
             // the first wait.
@@ -63,6 +65,7 @@ namespace PCRECORD.Common
             IsPaused = false;
 
             _cancellationTokenSource = new CancellationTokenSource(); // 初始化取消令牌
+            OnStatusChanged("正在拨号...");
             try
             {
 
@@ -80,9 +83,6 @@ namespace PCRECORD.Common
                 _cancellationTokenSource.Dispose(); // 释放取消令牌
                 _cancellationTokenSource = null; // 清空取消令牌
             }
-
-
-            OnStatusChanged("正在拨号...");
         }
         public void SetNotes(string notes) {  Notes = notes; }
         /// <summary>
@@ -219,8 +219,9 @@ namespace PCRECORD.Common
                 int progress = (int)((double)_currentIndex / _callList.Count * 100);
                 OnProgressChanged(progress, _currentIndex, _callList.Count);
                 // Inside the loop the index is at most Count after the increment, so the hangup
-                // wait follows every number, including the last.
-                if (_currentIndex <= _callList.Count && IsRunning)
+                // wait follows every number that was dialed, including the last. A number whose
+                // every attempt failed brings no hangup, so the loop goes straight on.
+                if (success && _currentIndex <= _callList.Count && IsRunning)
                 {
                     _hangupEvent.Reset();
                     OnLogMessage($"等待挂机消息...");
@@ -263,9 +264,10 @@ namespace PCRECORD.Common
                     OnLogMessage($"收到挂机消息，准备拨打下一个号码");
 
                     // AuCallTimeInterval is whole seconds plus a fixed 2 s, so "5" waits 7000 ms.
-                    // Text that is not a number throws FormatException, which is not caught here
-                    // or in StartDialing.
-                    await Task.Delay(1000 * int.Parse(_mainWindowViewModel.AuCallTimeInterval) + 2000);
+                    // With no valid number (a bad config.ini value leaves it unset) only the 2 s
+                    // remain.
+                    int.TryParse(_mainWindowViewModel.AuCallTimeInterval, out int interval);
+                    await Task.Delay(1000 * interval + 2000);
                 }
 
 
@@ -318,7 +320,9 @@ namespace PCRECORD.Common
 
             await Task.WhenAny(cancelTask, hangupTcs.Task);
 
-            if (hangupTcs.Task.Result)
+            // Read only once completed: a cancel before the task starts skips its body, and the
+            // completion source then never gets a result.
+            if (hangupTcs.Task.IsCompleted && hangupTcs.Task.Result)
             {
                 OnLogMessage("挂机事件触发");
             }

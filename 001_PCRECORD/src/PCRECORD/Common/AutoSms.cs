@@ -46,6 +46,8 @@ namespace PCRECORD.Common
             // A second call while a run is active returns at once.
             if (IsRunning)
                 return;
+            // Each run subscribes again, so each run's Dispose must remove it again.
+            _disposed = false;
 
             _hangupEvent = new ManualResetEventSlim(false);
             _currentIndex = 0;
@@ -58,6 +60,7 @@ namespace PCRECORD.Common
             IsPaused = false;
 
             _cancellationTokenSource = new CancellationTokenSource(); // 初始化取消令牌
+            OnStatusChanged("正在发短信...");
             try
             {
 
@@ -75,9 +78,6 @@ namespace PCRECORD.Common
                 _cancellationTokenSource.Dispose(); // 释放取消令牌
                 _cancellationTokenSource = null; // 清空取消令牌
             }
-
-
-            OnStatusChanged("正在发短信...");
         }
 
         private void OnHangupReceived(object sender, EventArgs e)
@@ -180,8 +180,9 @@ namespace PCRECORD.Common
                 int progress = (int)((double)_currentIndex / _messageList.Count * 100);
                 OnProgressChanged(progress, _currentIndex, _messageList.Count);
                 // Strict less-than, so there is no wait after the last message. The dialer waits
-                // after its last number.
-                if (_currentIndex < _messageList.Count && IsRunning)
+                // after its last number. A message whose every attempt failed brings no
+                // send-completed event, so the loop goes straight on.
+                if (success && _currentIndex < _messageList.Count && IsRunning)
                 {
                     Logger.Warning("进入阻塞");
                     // Clears any earlier Set, so only a SendSMSCompleted raised after this point
@@ -247,7 +248,9 @@ namespace PCRECORD.Common
 
             await Task.WhenAny(cancelTask, hangupTcs.Task);
 
-            if (hangupTcs.Task.Result)
+            // Read only once completed: a cancel before the task starts skips its body, and a
+            // wait on the event that Stop disposed throws; either way no result comes.
+            if (hangupTcs.Task.IsCompleted && hangupTcs.Task.Result)
             {
                 OnLogMessage("收到发短信结果事件触发");
             }

@@ -408,9 +408,10 @@ namespace PCRECORD.Common
         {
             // A call shorter than one second but longer than zero is stored as "00:01", so it does
             // not look like an unanswered call. Zero stays "00:00", and longer values are
-            // truncated by the format: 1.7 s shows "00:01", 75.9 s shows "01:15".
+            // truncated by the format: 1.7 s shows "00:01", 75.9 s shows "01:15". The minutes are
+            // whole minutes, so a 65-minute call shows "65:00".
             TimeSpan minTime = (time.TotalSeconds > 0 && time.TotalSeconds < 1) ? TimeSpan.FromSeconds(1) : time;
-            string time_end = $"{minTime:mm\\:ss}";
+            string time_end = $"{(int)minTime.TotalMinutes:00}:{minTime:ss}";
             Call_historys newRecord = new Call_historys
             {
                 Category = category,
@@ -453,11 +454,12 @@ namespace PCRECORD.Common
             int sim_id;
             SIMinfo newRecord;
 
-            // An ICCID made only of '0' characters gets this notice. Execution then goes on to the
-            // lookup below.
+            // An ICCID made only of '0' characters means no SIM: it gets this notice and nothing
+            // is bound.
             if (IsAllZero(iccid))
             {
                 mainWindow.windowMessageBoxNotifyWithTheme.ShowMessageBoxNotify(2, "未查询到sim卡。", true, Visibility.Visible, Visibility.Visible, "确认", "关闭", true, true, "", true);
+                return;
             }
 
             List<SIMinfo> existSIMinfo = SIMinfoBLL.GetsiminfoByIccid(iccid);
@@ -805,13 +807,13 @@ namespace PCRECORD.Common
 
         public static void DataTapeInsert(MainWindow mainWindow, string filename, string filepath, TimeSpan time, string time_start, string number)
         {
-            // Duration uses the mm:ss format, like Talk_time in call records.
+            // Duration uses the mm:ss format with whole minutes, like Talk_time in call records.
             Recordings newRecord = new Recordings
             {
                 RecordName = filename,
                 Number = number,
                 Time = time_start,
-                Duration = $"{time:mm\\:ss}",
+                Duration = $"{(int)time.TotalMinutes:00}:{time:ss}",
                 FilePath = filepath
             };
 
@@ -1567,7 +1569,7 @@ namespace PCRECORD.Common
                     string fileExtension = Path.GetExtension(saveFileDialog.FileName).ToLower();
 
                     // The format follows the extension the user ends up with, not which filter was
-                    // selected.
+                    // selected. Any other extension writes nothing and reports nothing.
                     if (fileExtension == ".vcf")
                     {
                         ExportToVcf(selectedContacts, saveFileDialog.FileName);
@@ -1575,6 +1577,10 @@ namespace PCRECORD.Common
                     else if (fileExtension == ".xlsx")
                     {
                         ExportToExcel(selectedContacts, saveFileDialog.FileName);
+                    }
+                    else
+                    {
+                        return;
                     }
                     mainWindow.windowMessageBoxNotifyWithTheme.ShowMessageBoxNotify(3, $"成功导出{selectedContacts.Count}个联系人",
                         true, Visibility.Visible, Visibility.Visible, "确认", "关闭", true, true, "", true);
@@ -1968,9 +1974,9 @@ namespace PCRECORD.Common
         // 字符串quoted-printable解码方法
         private static string DecodeQuotedPrintable(string input)
         {
-            // Each input character produces at most one byte, so an array of input.Length bytes is
-            // always large enough. byteCount tracks how much of it is used.
-            byte[] bytes = new byte[input.Length];
+            // Each input character produces at most its own UTF-8 bytes, so an array of the input's
+            // UTF-8 length is always large enough. byteCount tracks how much of it is used.
+            byte[] bytes = new byte[Encoding.UTF8.GetByteCount(input)];
             int byteCount = 0;
 
             for (int i = 0; i < input.Length; i++)
@@ -1986,9 +1992,11 @@ namespace PCRECORD.Common
                 }
                 else
                 {
-                    // Characters outside the '=' groups are copied as their low 8 bits. This is
-                    // exact for ASCII text such as the output of EncodeQuotedPrintable.
-                    bytes[byteCount++] = (byte)input[i];
+                    // Characters outside the '=' groups are copied as their UTF-8 bytes, so plain
+                    // text such as "张三" is kept as well as the ASCII of EncodeQuotedPrintable.
+                    int length = char.IsSurrogatePair(input, i) ? 2 : 1;
+                    byteCount += Encoding.UTF8.GetBytes(input, i, length, bytes, byteCount);
+                    i += length - 1;
                 }
             }
 

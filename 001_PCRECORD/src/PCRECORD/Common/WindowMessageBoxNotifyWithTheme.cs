@@ -143,8 +143,8 @@ namespace PCRECORD.Common
 
         /// <summary>
         /// Builds one 250×150 notice and adds it to the main window's notification stack. When
-        /// onMessageClosed is given, it runs after the notice is removed, whether a button or the
-        /// countdown removed it.
+        /// onMessageClosed is given, it runs once after the notice is removed, whether a button or
+        /// the countdown removed it.
         /// </summary>
         private void CreateMessageBoxNotify(MessageParam param, Action onMessageClosed)
         {
@@ -464,11 +464,14 @@ namespace PCRECORD.Common
                         }
                     }
                     // Removal and the close callback must run on the UI thread after the countdown
-                    // ends.
+                    // ends, and only for a notice that no button has closed already.
                     System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
                     {
-                        _mainWindow.StackPanel_MessageBoxNotify.Children.Remove(transitioningContentControl);
-                        onMessageClosed?.Invoke();
+                        if (_mainWindow.StackPanel_MessageBoxNotify.Children.Contains(transitioningContentControl))
+                        {
+                            _mainWindow.StackPanel_MessageBoxNotify.Children.Remove(transitioningContentControl);
+                            onMessageClosed?.Invoke();
+                        }
                     }));
                 });
             }

@@ -389,9 +389,9 @@ namespace PCRECORD.ViewModels
                 }
                 catch (OperationCanceledException ex)
                 {
-                    // Only a cancellation that carries the current outer token ends the loop. A
-                    // timeout is swallowed here and the loop moves to the next attempt.
-                    if (ex.CancellationToken == _initCancellationTokenSource.Token)
+                    // Only a cancellation of this run's own token ends the loop. A timeout is
+                    // swallowed here and the loop moves to the next attempt.
+                    if (cancellationToken.IsCancellationRequested)
                     {
                         Logger.Warning("初始化已取消");
                         throw;
@@ -2314,6 +2314,7 @@ namespace PCRECORD.ViewModels
 
                 data["SIM"]["NumberHiding"] = value.ToString();
                 parser.WriteFile("config.ini", data);
+                OnPropertyChanged(nameof(Setting_NumberDiaplay));
             }
         }
         /// <summary>

@@ -174,10 +174,13 @@ namespace PCRECORD.ViewModels
                             Notes = Notes,
                         };
                         var status = PhoneBLL.AddPhoneBookGetId(phone_Books);
-                        // Inserted at index 0 so the new contact is first in the bound list. This
-                        // insert and the report query both run before status is checked.
-                        storeList.Insert(0, phone_Books);
-                        mainWindow.mainWindowViewModel.WindowDataReportQueryCommand.Execute("");
+                        // Inserted at index 0 so the new contact is first in the bound list. Only a
+                        // stored contact is listed and the report queried again.
+                        if (status > 0)
+                        {
+                            storeList.Insert(0, phone_Books);
+                            mainWindow.mainWindowViewModel.WindowDataReportQueryCommand.Execute("");
+                        }
                         #endregion
                         #region 状态栏
                         // status is the value from AddPhoneBookGetId, and only a positive value
@@ -191,6 +194,7 @@ namespace PCRECORD.ViewModels
                         else
                         {
                             mainWindow.windowMessageBoxNotifyWithTheme.ShowMessageBoxNotify(2, "联系人新建失败。");
+                            SubWindowIsActived = false;
                             return;
                         }
                         SubWindowIsActived = false;
