@@ -387,7 +387,7 @@ namespace PCRECORD.ViewModels
                         }
                     }
                 }
-                catch (OperationCanceledException ex)
+                catch (OperationCanceledException)
                 {
                     // Only a cancellation of this run's own token ends the loop. A timeout is
                     // swallowed here and the loop moves to the next attempt.
