@@ -98,11 +98,11 @@ public class DatabaseManager
         Logger.Warning($"当前数据库版本: {currentVersion},要升级的版本: {CurrentVersion}");
 
         // 执行需要进行的升级
-        if (currentVersion < 0)
+        if (currentVersion < CurrentVersion)
         {
             // Each version step runs in its own transaction, so steps committed before a later
             // failure stay applied.
-            for (int version = currentVersion + 1; version <= 0; version++)
+            for (int version = currentVersion + 1; version <= CurrentVersion; version++)
             {
                 UpgradeToVersion(connection, version);
             }
