@@ -171,11 +171,11 @@ namespace PCRECORD.Common
 
                 List<SIMinfo> simInfos = SIMinfoBLL.GetSIMinfoInfos("");
 
-                // Keyed by iccid, valued by sim_number, whatever the variable name says. The rows
+                // Keyed by iccid, valued by sim_number. The rows
                 // below store the ICCID in their sim_number field, and this map turns it back into
                 // the bound phone number. ToDictionary throws ArgumentException if two SIMinfo
                 // rows share an iccid, so iccid must be unique in SIMinfo.
-                Dictionary<string, string> simNumberToICCIDMap = simInfos.ToDictionary(
+                Dictionary<string, string> simICCIDtoNumberMap = simInfos.ToDictionary(
                    s => s.iccid,
                    s => s.sim_number
                 );
@@ -185,14 +185,14 @@ namespace PCRECORD.Common
                     // ICCID, so a phone number typed in the filter has to be translated before
                     // querying. Two SIM rows bound to the same number make ToDictionary throw
                     // here.
-                    Dictionary<string, string> simICCIDtoNumberMap = simInfos.ToDictionary(
+                    Dictionary<string, string> simNumberToICCIDMap = simInfos.ToDictionary(
                        s => s.sim_number,
                        s => s.iccid
                     );
 
                     // For a number with no binding, TryGetValue leaves iccid as null, and that
                     // null is what reaches the query.
-                    simICCIDtoNumberMap.TryGetValue(phoneNumber, out string iccid);
+                    simNumberToICCIDMap.TryGetValue(phoneNumber, out string iccid);
                     newData = SIMdailyBLL.GetSIMinfoInfos(startdate?.ToString("yyyy-MM-dd"), enddate?.ToString("yyyy-MM-dd"), iccid);
                 }
                 else
@@ -233,7 +233,7 @@ namespace PCRECORD.Common
                             // This overwrites sim_number on the returned objects themselves. After
                             // this point the displayed rows, the Excel export and the deletes all
                             // carry the phone number, or "未知" when the ICCID has no binding.
-                            if (simNumberToICCIDMap.TryGetValue(newData[i].sim_number, out string number))
+                            if (simICCIDtoNumberMap.TryGetValue(newData[i].sim_number, out string number))
                             {
                                 newData[i].sim_number = number;
                             }
