@@ -129,10 +129,10 @@ public class HidDeviceManager : IDisposable
         if (_hidDevice == null) return;
         if (report?.Data == null) return;
 
-        byte[] dataCopy = report.Data;
+        byte[] data = report.Data;
 
         // 快速前缀检查（4字节）
-        if (IsCommandResponse(dataCopy))
+        if (IsCommandResponse(data))
         {
             _isExpectedResponse = true;
             _responseEvent.Set();            
@@ -140,8 +140,8 @@ public class HidDeviceManager : IDisposable
         }
         else
         {
-            byte[] copy = new byte[dataCopy.Length];
-            Array.Copy(dataCopy, copy, copy.Length);
+            byte[] copy = new byte[data.Length];
+            Array.Copy(data, copy, copy.Length);
             _rawDataQueue.Enqueue(copy);
             _dataReadyEvent.Set();
             _hidDevice?.ReadReport(OnReportReceived);
