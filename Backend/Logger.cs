@@ -28,7 +28,7 @@ public static class Logger
         Debug = 3
     }
 
-    #region Initialization and Initialization
+    #region Initialization
 
     /// <summary>
     /// 静态构造函数，初始化日志系统
@@ -94,7 +94,7 @@ public static class Logger
 
     #endregion
 
-    #region Audit method
+    #region Core logging method
 
     /// <summary>
     /// 核心日志记录方法
