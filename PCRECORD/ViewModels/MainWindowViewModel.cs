@@ -365,18 +365,18 @@ namespace PCRECORD.ViewModels
                     using (var timeoutCts = new CancellationTokenSource(TimeSpan.FromSeconds(5)))
                     using (var linkedCts = CancellationTokenSource.CreateLinkedTokenSource(timeoutCts.Token, cancellationToken))
                     {
-                        var timeoutTask = _initializationTcs.Task;
+                        var initTask = _initializationTcs.Task;
                         // The winner is either the "aa" completion or the delay, which ends when
                         // the 5 s timeout or the outer token fires.
                         var completedTask = await Task.WhenAny(
-                            timeoutTask,
+                            initTask,
                             Task.Delay(Timeout.Infinite, linkedCts.Token)
                         );
 
-                        if (completedTask == timeoutTask)
+                        if (completedTask == initTask)
                         {
                             Logger.Warning("初始化成功");
-                            await timeoutTask; // 确保任务异常被观察
+                            await initTask; // 确保任务异常被观察
                             return;
                         }
                         else
@@ -549,11 +549,11 @@ namespace PCRECORD.ViewModels
                         current_phoneNumber = value.Split(',')[1];
                         // The phone book lookup is an exact string match on Mobile_number. A
                         // number stored with other spacing or a prefix shows as "未知联系人".
-                        var phonebooks2 = storeList.FirstOrDefault(p => p.Mobile_number == current_phoneNumber);
+                        var callingContact = storeList.FirstOrDefault(p => p.Mobile_number == current_phoneNumber);
 
-                        if (phonebooks2 != null)
+                        if (callingContact != null)
                         {
-                            CallingName = phonebooks2.PhoneName;
+                            CallingName = callingContact.PhoneName;
                         }
                         else
                         {
@@ -573,12 +573,12 @@ namespace PCRECORD.ViewModels
                         // Same "x,number" layout as "bj". This handler shows the incoming-call
                         // view and fills both the incoming and the calling fields.
                         current_phoneNumber = value.Split(',')[1];
-                        var phonebooks3 = storeList.FirstOrDefault(p => p.Mobile_number == current_phoneNumber);
+                        var incomingContact = storeList.FirstOrDefault(p => p.Mobile_number == current_phoneNumber);
 
-                        if (phonebooks3 != null)
+                        if (incomingContact != null)
                         {
-                            IncomingCallName = phonebooks3.PhoneName;
-                            CallingName = phonebooks3.PhoneName;
+                            IncomingCallName = incomingContact.PhoneName;
+                            CallingName = incomingContact.PhoneName;
                         }
                         else
                         {
@@ -4049,19 +4049,19 @@ namespace PCRECORD.ViewModels
             // The filter text is passed through as the query argument. The busy flag is cleared
             // after the awaited query.
             WindowCallHisClickCommand = new RelayCommand<string>(
-                async (string string_temp) =>
+                async (string filterText) =>
                 {
                     SubWindowIsActived = true;
-                    await CommonMothod.DataCallQueryWithPhoneNameAsync(mainWindow, callList_extend, string_temp);
+                    await CommonMothod.DataCallQueryWithPhoneNameAsync(mainWindow, callList_extend, filterText);
                     IsAllCallhistorySelected = false;
                     SubWindowIsActived = false;
                 });
             #region 短信模块
             WindowMessageGetCommand = new RelayCommand<string>(
-                (string string_temp) =>
+                (string filterText) =>
                 {
                     SubWindowIsActived = true;
-                    CommonMothod.DataMessageQuery(mainWindow, messagesList_extend, string_temp);
+                    CommonMothod.DataMessageQuery(mainWindow, messagesList_extend, filterText);
                     IsAllMessageSelected = false;
                     SubWindowIsActived = false;
                 });
@@ -4069,10 +4069,10 @@ namespace PCRECORD.ViewModels
             #endregion
 
             WindowTapeListClickCommand = new RelayCommand<string>(
-                (string string_temp) =>
+                (string filterText) =>
                 {
                     SubWindowIsActived = true;
-                    CommonMothod.DataTapeQuery(mainWindow, tapeList_extend, StartRecordingDate, EndRecordingDate, string_temp);
+                    CommonMothod.DataTapeQuery(mainWindow, tapeList_extend, StartRecordingDate, EndRecordingDate, filterText);
                     IsAllRecordingSelected = false;
                     SubWindowIsActived = false;
                 });
@@ -4275,10 +4275,10 @@ namespace PCRECORD.ViewModels
                 });
 
             SIM1BindNumberCommand = new RelayCommand<string>(
-                (string string_temp) =>
+                (string phoneNumber) =>
                 {
                     //插入到数据库
-                    Logger.Warning("打印" + string_temp);
+                    Logger.Warning("打印" + phoneNumber);
                     // A SIM is treated as inserted when its ICCID text box is not empty.
                     if (mainWindow.Phone_iccid1.Text == "")
                     {
@@ -4286,7 +4286,7 @@ namespace PCRECORD.ViewModels
                                                                       true, Visibility.Visible, Visibility.Visible,
                                                                       "确认", "关闭", true, true, "", true);
                     }
-                    else if (string.IsNullOrEmpty(string_temp))
+                    else if (string.IsNullOrEmpty(phoneNumber))
                     {
                         mainWindow.windowMessageBoxNotifyWithTheme.ShowMessageBoxNotify(2, "请先输入电话号码！",
                                                                       true, Visibility.Visible, Visibility.Visible,
@@ -4297,7 +4297,7 @@ namespace PCRECORD.ViewModels
                     {
                         // After binding, the number list is read again and the filter and the
                         // daily report are rebuilt, so the new number appears in all three.
-                        CommonMothod.SIMinsertDatabase(mainWindow, string_temp, Setting_ICCID1, _phoneNumberList);
+                        CommonMothod.SIMinsertDatabase(mainWindow, phoneNumber, Setting_ICCID1, _phoneNumberList);
                         CommonMothod.DataSIMnumberQuery(mainWindow, _phoneNumberList);
                         FilteredPhoneNumbers = new ObservableCollection<string>(_phoneNumberList);
                         WindowSIMdailyQueryCommand.Execute("");
@@ -4307,17 +4307,17 @@ namespace PCRECORD.ViewModels
 
                 );
             SIM2BindNumberCommand = new RelayCommand<string>(
-                (string string_temp) =>
+                (string phoneNumber) =>
                 {
                     //插入到数据库
-                    Logger.Warning("打印" + string_temp);
+                    Logger.Warning("打印" + phoneNumber);
                     if (mainWindow.Phone_iccid2.Text == "")
                     {
                         mainWindow.windowMessageBoxNotifyWithTheme.ShowMessageBoxNotify(2, "SIM卡2未插入！",
                                                       true, Visibility.Visible, Visibility.Visible,
                                                       "确认", "关闭", true, true, "", true);
                     }
-                    else if (string.IsNullOrEmpty(string_temp))
+                    else if (string.IsNullOrEmpty(phoneNumber))
                     {
                         mainWindow.windowMessageBoxNotifyWithTheme.ShowMessageBoxNotify(2, "请先输入电话号码！",
                                                                       true, Visibility.Visible, Visibility.Visible,
@@ -4326,7 +4326,7 @@ namespace PCRECORD.ViewModels
                     }
                     else
                     {
-                        CommonMothod.SIMinsertDatabase(mainWindow, string_temp, Setting_ICCID2, _phoneNumberList);
+                        CommonMothod.SIMinsertDatabase(mainWindow, phoneNumber, Setting_ICCID2, _phoneNumberList);
                         CommonMothod.DataSIMnumberQuery(mainWindow, _phoneNumberList);
                         FilteredPhoneNumbers = new ObservableCollection<string>(_phoneNumberList);
                         WindowSIMdailyQueryCommand.Execute("");
@@ -4449,9 +4449,9 @@ namespace PCRECORD.ViewModels
 
             //拨号盘按键
             NumberButton_Click = new RelayCommand<string>(
-                (string string_temp) =>
+                (string key) =>
                 {
-                    PhoneNumberText += string_temp;
+                    PhoneNumberText += key;
                 });
 
             //接听来电
@@ -4494,12 +4494,12 @@ namespace PCRECORD.ViewModels
                {
                    // Sets the number box explicitly as well as through SelectedCall, then dials
                    // through the same checks as the dial pad.
-                   if (param is Call_historys_extend _selectedCall)
+                   if (param is Call_historys_extend selectedCall)
                    {
-                       SelectedCall = _selectedCall;
-                       PhoneNumberText = _selectedCall.Number;
+                       SelectedCall = selectedCall;
+                       PhoneNumberText = selectedCall.Number;
 
-                       WindowsCallCommand.Execute(_selectedCall.Number);
+                       WindowsCallCommand.Execute(selectedCall.Number);
                    }
                });
             #endregion
@@ -4537,24 +4537,24 @@ namespace PCRECORD.ViewModels
 
             //手机簿发信
             WindowPhoneMessageCommand = new RelayCommand<string>(
-                (string string_temp) =>
+                (string phoneNumber) =>
                 {
                     // Tab 4 is the message page. The chosen number is placed in its number field.
                     MainWindowTabControlIndex = 4;
-                    MessagePhoneNumber = string_temp;
+                    MessagePhoneNumber = phoneNumber;
                 });
             #endregion
 
             #region 录音界面
             ListboxRecordCommand = new RelayCommand<object>(
-                (object string_temp) =>
+                (object param) =>
                 {
-                    if (string_temp is Recordings_extend _selectedCall)
+                    if (param is Recordings_extend selectedRecording)
                     {
-                        SelectedTapeItem = _selectedCall;
+                        SelectedTapeItem = selectedRecording;
                         // The file path is kept, so the play/pause toggle can restart the same
                         // file later.
-                        _currentFilePath = _selectedCall.FilePath;
+                        _currentFilePath = selectedRecording.FilePath;
                         MediaSource = _currentFilePath;
 
                         // Play returns false for a missing file, and that is when the message
@@ -4571,18 +4571,18 @@ namespace PCRECORD.ViewModels
                     }
                 });
             RecordFilePathCommand = new RelayCommand<object>(
-                (object string_temp) =>
+                (object param) =>
                 {
-                    if (string_temp is Recordings_extend _selectedCall)
+                    if (param is Recordings_extend selectedRecording)
                     {
-                        SelectedTapeItem = _selectedCall;
+                        SelectedTapeItem = selectedRecording;
                         try
                         {
                             // 验证文件是否存在
-                            if (!string.IsNullOrEmpty(_selectedCall.FilePath) && File.Exists(_selectedCall.FilePath))
+                            if (!string.IsNullOrEmpty(selectedRecording.FilePath) && File.Exists(selectedRecording.FilePath))
                             {
                                 // 使用explorer.exe /select参数定位并选中文件
-                                System.Diagnostics.Process.Start("explorer.exe", $"/select,\"{_selectedCall.FilePath}\"");
+                                System.Diagnostics.Process.Start("explorer.exe", $"/select,\"{selectedRecording.FilePath}\"");
                             }
                             else
                             {
@@ -4614,9 +4614,9 @@ namespace PCRECORD.ViewModels
 
             _audioPlayer.PlaybackStopped += OnAudioPlaybackStopped;
             EditContactCommand = new RelayCommand<Auto_Call>(
-                (Auto_Call string_temp) =>
+                (Auto_Call contact) =>
                 {
-                    mainWindow.editContactViewModel.initData(string_temp);
+                    mainWindow.editContactViewModel.initData(contact);
                     mainWindow.windowEditContact = new EditContactWindow(mainWindow)
                     {
                         Owner = mainWindow
