@@ -1255,11 +1255,11 @@ namespace PCRECORD.ViewModels
 
 
         //打印命令
-        public void aaa(string para)
+        public void ShowMessage(string message)
         {
             mainWindow.Dispatcher.Invoke(() =>
             {
-                mainWindow.windowMessageBoxNotifyWithTheme.ShowMessageBoxNotify(2, para ?? "",
+                mainWindow.windowMessageBoxNotifyWithTheme.ShowMessageBoxNotify(2, message ?? "",
                                                         true, Visibility.Visible, Visibility.Visible,
                                                         "确认", "关闭", true, true, "", true);
             });
