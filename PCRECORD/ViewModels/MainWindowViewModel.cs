@@ -1477,8 +1477,7 @@ namespace PCRECORD.ViewModels
             }
             // Talk_time must equal the exact string "00:00". Any other format for a zero duration
             // is not counted.
-            int count = callList_extend.Where(item => item.Category == "2" && item.Talk_time == "00:00").Count();
-            return count;
+            return callList_extend.Where(item => item.Category == "2" && item.Talk_time == "00:00").Count();
         }
         #endregion
 
@@ -4720,7 +4719,7 @@ namespace PCRECORD.ViewModels
                 // The stored percentage is scaled to 0–1 before it is applied, so 80 becomes 0.8.
                 if (value > 0)
                 {
-                    SetGreetV((float)(value / 100));
+                    SetGreetV(value / 100);
                 }
             }
 
